@@ -8,11 +8,11 @@ namespace halls {
         static int nError = 0;
         static string cCom = "COM1";
         /// <summary>
-        /// The path starts with a backslash, so Windows resolves it against the root of the current
-        /// drive, not the working folder.
+        /// The path starts with a slash, so it resolves against the root of the current drive
+        /// (the file system's root under Mono), not the working folder.
         /// </summary>
-        static string fHalls = "" + @"\ctrl_relay_serial\";
-        static string bHalls = "BackupHalls\\";
+        static string fHalls = "" + @"/ctrl_relay_serial/";
+        static string bHalls = "BackupHalls/";
         static string fBackupTxt = "";
         static String cSelect = "0";
 
@@ -450,11 +450,11 @@ namespace halls {
             // sentinel is checked twice: once to try the file, and again after the file lookup.
             if ((cHex6 + cHex7) == 0)
             {
-                if (File.Exists(@"Halls\Interface.txt"))
+                if (File.Exists(@"Halls/Interface.txt"))
                 {
                     string lineToRead;
                     bool lfKeycode = false;
-                    StreamReader stream = new StreamReader(@"Halls\Interface.txt");
+                    StreamReader stream = new StreamReader(@"Halls/Interface.txt");
                     // The loop never stops early, so when several lines contain the code, the last
                     // one wins. Contains also matches the code anywhere in the line, not just in
                     // the first column.
@@ -472,10 +472,11 @@ namespace halls {
                             }
                             cHex6 = int.Parse(lineToRead.Substring(6, 3));
                             cHex7 = int.Parse(lineToRead.Substring(10, 3));
-                            // The six parsed bytes are reparsed from the same cInterface string,
-                            // so this block yields the same values it replaces.
+                            // A code that MainOpen doesn't know has six zero bytes: they are
+                            // read from the line's interface column, characters 14 to 29.
                             if ((cHex0 + cHex1 + cHex2 + cHex3 + cHex4 + cHex5) == 0)
                             {
+                                cInterface = lineToRead.Substring(14, 16);
                                 cHex0 = int.Parse(cInterface.Substring(1, 1));
                                 cHex1 = int.Parse(cInterface.Substring(3, 1));
                                 cHex2 = int.Parse(cInterface.Substring(5, 1));
@@ -492,7 +493,7 @@ namespace halls {
                     // as not configured.
                     if (!lfKeycode)
                     {
-                        using (StreamWriter sw = File.AppendText(@"Halls\Interface.txt"))
+                        using (StreamWriter sw = File.AppendText(@"Halls/Interface.txt"))
                         {
                             sw.WriteLine(cProcess + ",000,000," + cInterface);
                             sw.Close();
@@ -506,32 +507,38 @@ namespace halls {
             }
             else
             {
-                // The port is opened and closed for each command at 9600 baud, 8N1. Any exception,
-                // including a missing or busy port, is reported as a cable problem and written to
-                // the monthly error file.
-                try
-                {
-                    SerialPort _serialPort = new SerialPort();
-                    _serialPort.PortName = cCom;
-                    _serialPort.BaudRate = 9600;
-                    _serialPort.Parity = Parity.None;
-                    _serialPort.DataBits = 8;
-                    _serialPort.StopBits = StopBits.One;
-                    _serialPort.Open();
-
-                    byte[] txBuffer = { (byte)cHex0, (byte)cHex1, (byte)cHex2, (byte)cHex3, (byte)cHex4, (byte)cHex5, (byte)cHex6, (byte)cHex7 };
-                    _serialPort.Write(txBuffer, 0, txBuffer.Length);
-                    _serialPort.Close();
-                    _serialPort.Dispose();
-                }
-                catch
-                {
-                    System.Windows.Forms.MessageBox.Show(" กรุณาตรวจสอบสาย USB", "Error..", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                    nError = 1;
-                    SaveHistory(nError);
-                }
+                byte[] txBuffer = { (byte)cHex0, (byte)cHex1, (byte)cHex2, (byte)cHex3, (byte)cHex4, (byte)cHex5, (byte)cHex6, (byte)cHex7 };
+                SendCom(txBuffer);
             }
 
+        }
+
+        // void SendCom
+        static void SendCom(byte[] txBuffer)
+        {
+            // The port is opened and closed for each command at 9600 baud, 8N1. Any exception,
+            // including a missing or busy port, is reported as a cable problem and written to
+            // the monthly error file.
+            try
+            {
+                SerialPort _serialPort = new SerialPort();
+                _serialPort.PortName = cCom;
+                _serialPort.BaudRate = 9600;
+                _serialPort.Parity = Parity.None;
+                _serialPort.DataBits = 8;
+                _serialPort.StopBits = StopBits.One;
+                _serialPort.Open();
+
+                _serialPort.Write(txBuffer, 0, txBuffer.Length);
+                _serialPort.Close();
+                _serialPort.Dispose();
+            }
+            catch
+            {
+                System.Windows.Forms.MessageBox.Show(" กรุณาตรวจสอบสาย USB", "Error..", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                nError = 1;
+                SaveHistory(nError);
+            }
         }
 
         // void MainOpen
@@ -1062,9 +1069,52 @@ namespace halls {
             startinfo.Arguments = URLname;
             System.Diagnostics.Process.Start(startinfo);
         }
+        /// <summary>
+        /// "CARDcc" gives the card on the line the address cc (01-05). The frame writes cc to the
+        /// card's holding register 0x4000 through the broadcast address 0, so it reaches the card
+        /// whatever its address is now.
+        /// </summary>
         static void CardAddress()
         {
-
+            cInterface = "";
+            switch (cHalls.Substring(4))
+            {
+                case "01":
+                    cInterface = "0006400000015C1B";
+                    break;
+                case "02":
+                    cInterface = "0006400000021C1A";
+                    break;
+                case "03":
+                    cInterface = "000640000003DDDA";
+                    break;
+                case "04":
+                    cInterface = "0006400000049C18";
+                    break;
+                case "05":
+                    cInterface = "0006400000055DD8";
+                    break;
+            }
+            if (cInterface == "")
+            {
+                Braralix_Mess("ต้องใส่ข้อมูลให้ครบ");
+            }
+            else
+            {
+                cRoom = "CARD";
+                cCard = cHalls.Substring(4, 2);
+                // 0x40 takes both digits of its pair, so the frame is read as hex.
+                byte[] txBuffer = new byte[8];
+                for (int i = 0; i < 8; i++)
+                {
+                    txBuffer[i] = Convert.ToByte(cInterface.Substring(i * 2, 2), 16);
+                }
+                SendCom(txBuffer);
+                if (nError == 0)
+                {
+                    SaveHistory(nError);
+                }
+            }
         }
         [STAThread]
         static void Main(string[] args)
@@ -1101,7 +1151,7 @@ namespace halls {
                 string lNetWork = repotxt[0].Trim();
                 if (Directory.Exists(lNetWork))
                 {
-                    bHalls = lNetWork + "BackupHalls\\";
+                    bHalls = lNetWork + "BackupHalls/";
                 }
             }
             // The backup is seeded only once, when the backup folder is missing and the source
@@ -1159,9 +1209,9 @@ namespace halls {
             // The seed line holds the column layout Ctrl_Relay expects: the process code in
             // columns 0-4 and two three-digit numbers in columns 6-8 and 10-12. The header text
             // never matches a real five-digit process code.
-            if (!File.Exists(@"Halls\Interface.txt"))
+            if (!File.Exists(@"Halls/Interface.txt"))
             {
-                TextWriter checkwrite = new StreamWriter(@"Halls\Interface.txt");
+                TextWriter checkwrite = new StreamWriter(@"Halls/Interface.txt");
                 checkwrite.WriteLine("CCRRO,D07,D08,0000000000000000");
                 checkwrite.Close();
             }
@@ -1175,7 +1225,7 @@ namespace halls {
                     fBackupTxt = lNetWork;
                 }
             }
-            fBackupTxt = fBackupTxt + @"Halls\";
+            fBackupTxt = fBackupTxt + @"Halls/";
             if (!Directory.Exists(fBackupTxt))
             {
                 Directory.CreateDirectory(fBackupTxt);
