@@ -473,16 +473,17 @@ namespace halls {
                             cHex6 = int.Parse(lineToRead.Substring(6, 3));
                             cHex7 = int.Parse(lineToRead.Substring(10, 3));
                             // A code that MainOpen doesn't know has six zero bytes: they are
-                            // read from the line's interface column, characters 14 to 29.
+                            // read as hex pairs from the line's interface column (characters
+                            // 14 to 29).
                             if ((cHex0 + cHex1 + cHex2 + cHex3 + cHex4 + cHex5) == 0)
                             {
                                 cInterface = lineToRead.Substring(14, 16);
-                                cHex0 = int.Parse(cInterface.Substring(1, 1));
-                                cHex1 = int.Parse(cInterface.Substring(3, 1));
-                                cHex2 = int.Parse(cInterface.Substring(5, 1));
-                                cHex3 = int.Parse(cInterface.Substring(7, 1));
-                                cHex4 = int.Parse(cInterface.Substring(9, 1));
-                                cHex5 = int.Parse(cInterface.Substring(11, 1));
+                                cHex0 = Convert.ToInt32(cInterface.Substring(0, 2), 16);
+                                cHex1 = Convert.ToInt32(cInterface.Substring(2, 2), 16);
+                                cHex2 = Convert.ToInt32(cInterface.Substring(4, 2), 16);
+                                cHex3 = Convert.ToInt32(cInterface.Substring(6, 2), 16);
+                                cHex4 = Convert.ToInt32(cInterface.Substring(8, 2), 16);
+                                cHex5 = Convert.ToInt32(cInterface.Substring(10, 2), 16);
                             }
                             lfKeycode = true;
                         }
@@ -504,6 +505,7 @@ namespace halls {
             if ((cHex6 + cHex7) == 0)
             {
                 Braralix_Mess(cProcess + " ไม่ได้ตั้งค่า ต้องตั้งค่าใน Halls\\Interface.txt ");
+                nError = 1;
             }
             else
             {
@@ -868,9 +870,9 @@ namespace halls {
                     + "cInterface   = " + cInterface
                     );
             }
-            // A failure inside Ctrl_Relay has already logged to the error file and set nError to
-            // 1, so the normal daily line is skipped. When serialcon.exe is started, nError stays
-            // 0 and the command is always logged as done.
+            // A failure inside Ctrl_Relay (a port error, already logged to the error file, or a
+            // code not configured) has set nError to 1, so the normal daily line is skipped. When
+            // serialcon.exe is started, nError stays 0 and the command is always logged as done.
             if (nError == 0)
             {
                 SaveHistory(nError);

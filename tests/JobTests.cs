@@ -38,11 +38,12 @@ public class JobTests
         Assert.Equal(new[] { "CCRRO,D07,D08,0000000000000000", "06011,000,000,0000000000000000" }, halls.Lines("Halls/Interface.txt"));
         Assert.Empty(halls.Sent());
 
-        File.WriteAllLines(halls.File("Halls/Interface.txt"), new[] { "CCRRO,D07,D08,0000000000000000", "06011,123,045,060600010100ABCD" });
+        File.WriteAllLines(halls.File("Halls/Interface.txt"), new[] { "CCRRO,D07,D08,0000000000000000", "06011,123,045,060600010100ABCD", "10011,216,225,0A0600010100D8E1" });
         Assert.Equal(0, halls.Run("06011hallc"));
+        Assert.Equal(0, halls.Run("10011halld"));
         Assert.Single(halls.Dialogs);
-        Assert.Equal(new[] { "06 06 00 01 01 00 7b 2d" }, halls.Sent());
-        Assert.StartsWith("HALLC= 06-01-1 <<060600010100ABCD>>  ", halls.Lines(HallsRun.Today).Last());
+        Assert.Equal(new[] { "06 06 00 01 01 00 7b 2d", "0a 06 00 01 01 00 d8 e1" }, halls.Sent());
+        Assert.StartsWith("HALLD= 10-01-1 <<0A0600010100D8E1>>  ", halls.Lines(HallsRun.Today).Last());
     }
 
     [Fact]
