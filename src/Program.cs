@@ -11,7 +11,7 @@ namespace halls {
         /// The path starts with a slash, so it resolves against the root of the current drive
         /// (the file system's root under Mono), not the working folder.
         /// </summary>
-        static string fHalls = "" + @"/ctrl_relay_serial/";
+        static string fHalls = @"/ctrl_relay_serial/";
         static string bHalls = "BackupHalls/";
         static string fBackupTxt = "";
         static String cSelect = "0";
@@ -922,7 +922,7 @@ namespace halls {
                 }
                 else
                 {
-                    TextWriter checkwrite = new StreamWriter(@txtsite);
+                    TextWriter checkwrite = new StreamWriter(txtsite);
                     checkwrite.WriteLine(cComment);
                     checkwrite.Close();
                 }
@@ -952,7 +952,7 @@ namespace halls {
                 filename = file.FullName;
                 if (!File.Exists(file.Name))
                 {
-                    File.Copy(filename, (file.Name));
+                    File.Copy(filename, file.Name);
                 }
                 File.Copy(filename, bHalls + file.Name, true);
             }
