@@ -1,7 +1,7 @@
 using Xunit;
 
-// Each job of ../shared/JOBS.md, run through stubs/halls in a fresh working folder.
-public class JobTests
+// Each command of halls, run through stubs/halls in a fresh working folder.
+public class HallsTests
 {
     [Fact]
     public void RelayCommandsReachTheLineRoomTxtAndTheDailyHistory()
